@@ -47,7 +47,7 @@ public class EndingVisual : MonoBehaviour
         if(endingData.infoNum[3] > 0) message[3].GetComponent<Text>().text = "당신이 처음으로 " + endingData.infoNum[3] + "일 " + endingData.infoStr[3] + "에게 협박을 해 가격을 낮췄습니다.";
         else message[3].GetComponent<Text>().text = "당신은 손님에게 협박을 한 적 없습니다.";
 
-        if(endingData.infoNum[4] > 0) message[4].GetComponent<Text>().text = "당신이 처음으로 " + endingData.infoNum[4] + "일 " + endingData.infoStr[4] + "에게 가격에 대해 거짓말을 했습니다.";
+        if(endingData.infoNum[4] > 0) message[4].GetComponent<Text>().text = "당신이 처음으로 " + endingData.infoNum[4] + "일 " + endingData.infoStr[4] + "에게 솔직하게 물건에 대해 설명해주었습니다.";
         else message[4].GetComponent<Text>().text = "당신은 손님에게 솔직하게 물건에 대해 설명해준 적 없습니다.";
 
         if(endingData.infoNum[5] > 0) message[5].GetComponent<Text>().text = "당신은 " +  endingData.infoNum[5] + "회의 양심적인 선택을 했습니다.";

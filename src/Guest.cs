@@ -240,6 +240,7 @@ public class Guest : CharacterAgent
                 if (LvUp == true && money > price)
                 {
                     money -= price;
+                    abilities.LevelUp((int)act[0] - 1);
                     AddReward(reward16_levelUpBonus);
                 }
                 // The inventory is rebuilt at the new stockMax capacity. Copying only itemCount
@@ -492,6 +493,7 @@ public class Guest : CharacterAgent
             {
                 transaction.item.GetComponent<Animation>().Play("ShowItemOnDesk");
             }
+            owner.CheckRecord(name);
             owner.UpdateSheet();
             owner.UpdateAlarm("방문객 정보 갱신", 0);
         }
@@ -502,6 +504,8 @@ public class Guest : CharacterAgent
         Owner own = owner;
         TransactionInfo tran = transaction;
         Item item = transaction.item;
+        if (own.name == "Player(Owner)")
+            own.UpdateRecord(name);
     
         yield return new WaitForSeconds(2.5f);
         state.Waiting();
@@ -552,6 +556,7 @@ public class Guest : CharacterAgent
          
             if (owner.name == "Player(Owner)" && transaction.item != null)
             {
+                owner.UpdateRecord(name);
                 transaction.item.gameObject.transform.SetParent(GameObject.Find("Item on Inventory").transform, false);
                 transaction.item.gameObject.GetComponent<SpriteRenderer>().enabled = false;
                 if (FindObjectOfType<BlindUI>().State == true)

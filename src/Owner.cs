@@ -429,8 +429,7 @@ public class Owner : CharacterAgent
                     else if (act[1] == 2)
                     {
                         status.reputation += 0.5f;
-                        // The alarm shows -0.5, but the applied change is -0.6.
-                        dayEventManager.Morality(-0.6f);
+                        dayEventManager.Morality(-0.5f);
                         if (name == "Player(Owner)")
                             endingData.infoNum[6]++;
                         UpdateAlarm("명성 +0.5" + Environment.NewLine + "도덕 -0.5", 2);
@@ -488,8 +487,7 @@ public class Owner : CharacterAgent
                         UpdateSheet();
                         UpdateSpeak("그렇군요. 말해주셔서 감사합니다.");
                         UpdateAlarm("도덕 +0.2" + Environment.NewLine + "손님의 기대 가격이 변화합니다", 1);
-                        // The alarm shows +0.2, but the applied change is +0.7.
-                        dayEventManager.Morality(0.7f);
+                        dayEventManager.Morality(0.2f);
                         if (name == "Player(Owner)")
                             endingData.infoNum[5]++;
                         state.ActingGuestIn();
@@ -1176,12 +1174,12 @@ public class Owner : CharacterAgent
         }
 
         /// <summary>
-        /// Moves dealing[num] to the front and shifts 0..num-1 down one. Entries past num are not
-        /// copied, so they become null.
+        /// Moves dealing[num] to the front and shifts 0..num-1 down one. Entries past num stay where
+        /// they are.
         /// </summary>
         public void SwipeDealing(int num)
         {
-            Dealing[] tmpDealing = new Dealing[dealing.Length];
+            Dealing[] tmpDealing = (Dealing[])dealing.Clone();
             for (int i = num; i > 0; i--)
             {
                 tmpDealing[i] = dealing[i - 1];
