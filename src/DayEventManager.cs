@@ -146,13 +146,14 @@ public class DayEventManager : MonoBehaviour
                 break;
             case 3:
                 // playTurn is raised before process 3, so turn 21 means 20 days have finished.
-                // Saving and fading to the ending scene then start each frame while process stays
-                // 3.
+                // Saving and fading to the ending scene start once; process 4 then leaves the day
+                // cycle while the fade runs.
                 if(playTurn > 20)
                 {
                     dataManager.Save();
                     StopAllCoroutines();
                     StartCoroutine(ToEndingScene());
+                    process = 4;
                 }
                 else if(!isTutorial)
                 {

@@ -24,7 +24,7 @@ namespace UnityEngine
             List<FieldInfo> fields = new List<FieldInfo>();
             for (Type t = type; t != null && t.Assembly != engine; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsNotSerialized)
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)))
                         fields.Add(f);
             return fieldCache[type] = fields.ToArray();
         }
@@ -72,7 +72,7 @@ namespace UnityEngine
             for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
                 if (t.Assembly == engine && t != typeof(MonoBehaviour) && t != typeof(Unity.MLAgents.Agent))
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!f.IsNotSerialized)
+                        if (!f.IsDefined(typeof(NonSerializedAttribute)))
                             f.SetValue(to, CopyValue(f.GetValue(from), map, 0));
             foreach (FieldInfo f in Fields(from.GetType()))
                 f.SetValue(to, CopyValue(f.GetValue(from), map, 0));
