@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -59,4 +61,97 @@ public abstract class Play : IDisposable
     protected static string DataFile(string name) => File.ReadAllText(Path.Combine("Data", name + ".json"));
 
     protected static void WriteData(string name, string json) => File.WriteAllText(Path.Combine("Data", name + ".json"), json);
+
+    /// <summary>No exception was printed, but the title's own complaint that there is no save yet.</summary>
+    protected void NoErrors()
+    {
+        Assert.DoesNotContain(Errors.ToString().Split('\n'), line => line.Contains("Exception") && !line.Contains("DayData.json"));
+    }
+
+    /// <summary>The alarm's text, also while its box is hidden.</summary>
+    protected static Text Alarm => (Text)typeof(Player).GetField("AlarmText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<Player>());
+
+    protected static Owner Player => Find("Player(Owner)").GetComponent<Owner>();
+
+    protected static DayEventManager Days => UnityEngine.Object.FindObjectOfType<DayEventManager>();
+
+    /// <summary>Runs frames until the condition holds; fails after the given seconds.</summary>
+    protected static void WaitUntil(Func<bool> condition, float seconds = 30)
+    {
+        for (float waited = 0; !condition(); waited += Engine.FrameTime)
+        {
+            Assert.True(waited < seconds, "waited " + seconds + " s in vain");
+            Engine.Frame();
+        }
+    }
+
+    /// <summary>Title: Start, through the loading screen, to the opening of day 1.</summary>
+    protected static void NewGame()
+    {
+        Load("Title");
+        Click("Start");
+        WaitUntil(() => Engine.Scene == "MainScene" && Days != null && Days.process == 1);
+    }
+
+    /// <summary>Opens the day and the door, and waits until a guest has come in and been shown.</summary>
+    protected static Guest OpenShopForGuest()
+    {
+        Click("Day Start Button");
+        Click("Door Sign");
+        WaitUntil(() => Player.guest != null);
+        Wait(1.1f);
+        return Player.guest;
+    }
+
+    /// <summary>Appraises the guest's item (Action 6) and waits for the owner's offer.</summary>
+    protected static void Appraise()
+    {
+        Click("Action 6");
+        WaitUntil(() => Player.state.actAble && Player.transaction.item != null && Player.transaction.item.transaction.ownerPrice != 0, 15);
+    }
+
+    /// <summary>A saved game of that day, written with the game's own save classes: the player and three
+    /// rivals, four guests, no items.</summary>
+    protected static void WriteSave(int day, int playerMoney)
+    {
+        WriteData("DayData", JsonUtility.ToJson(new DataManager.BasicData { day = day, time = "2026-12-01 09:30:00" }));
+        DataManager.OwnerData[] owners = new[] { "Player(Owner)", "Owner 0", "Owner 1", "Owner 2" }.Select((name, i) => new DataManager.OwnerData
+        {
+            name = name,
+            abilities = new CharacterAgent.Abilities(1 + i),
+            dealCount = i,
+            money = i == 0 ? playerMoney : 5000 + i,
+            guestInfo = new CharacterAgent.Status[0],
+            ownerInfo = new CharacterAgent.Status[0]
+        }).ToArray();
+        WriteData("OwnerData", JsonHelper.ToJson(owners));
+        DataManager.GuestData[] guests = Enumerable.Range(0, 4).Select(i => new DataManager.GuestData
+        {
+            name = "Guest " + i,
+            abilities = new CharacterAgent.Abilities(2 + i),
+            dealCount = 10 + i,
+            money = 1000 * i
+        }).ToArray();
+        WriteData("GuestData", JsonHelper.ToJson(guests));
+        WriteData("ItemData", JsonHelper.ToJson(new DataManager.ItemData[0]));
+    }
+
+    /// <summary>Title: Continue, to the opening of the saved day.</summary>
+    protected static void Continue()
+    {
+        Load("Title");
+        Click("Continue");
+        WaitUntil(() => Engine.Scene == "MainScene" && Days != null && Days.process == 1 && Find("Owner 2") != null);
+        Wait(0.2f);
+    }
+
+    /// <summary>Hands a new item to the player the way a deal does, through the ItemManager.</summary>
+    protected static Item GiveItem()
+    {
+        ItemManager items = UnityEngine.Object.FindObjectOfType<ItemManager>();
+        Item item = UnityEngine.Object.Instantiate(items.itemPrefab, Find("Item on Inventory").transform).GetComponent<Item>();
+        Engine.Frame();
+        items.UpdateHolder(item, Player.gameObject);
+        return item;
+    }
 }
