@@ -91,6 +91,8 @@ public abstract class Play : IDisposable
         Load("Title");
         Click("Start");
         WaitUntil(() => Engine.Scene == "MainScene" && Days != null && Days.process == 1);
+        // Opening is queued once a frame until it runs, so the later ones come just after.
+        Wait(0.5f);
     }
 
     /// <summary>Opens the day and the door, and waits until a guest has come in and been shown.</summary>
@@ -108,6 +110,8 @@ public abstract class Play : IDisposable
     {
         Click("Action 6");
         WaitUntil(() => Player.state.actAble && Player.transaction.item != null && Player.transaction.item.transaction.ownerPrice != 0, 15);
+        // The guest answers the new price first.
+        Wait(0.5f);
     }
 
     /// <summary>A saved game of that day, written with the game's own save classes: the player and three

@@ -1,0 +1,141 @@
+using System.Text.RegularExpressions;
+using Cinemachine;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 9, 11, 12, 14 and 15: a deal with a guest in the player's shop.</summary>
+public class DealTests : Play
+{
+    [Fact]
+    public void AppraisingAskingAndAcceptingBuysTheItem()
+    {
+        NewGame();
+        Guest guest = OpenShopForGuest();
+        Item item = Player.transaction.item;
+        Appraise();
+        Assert.Equal((Player.transaction.appraisedPrice_min + Player.transaction.appraisedPrice_max) / 2, item.transaction.ownerPrice);
+
+        Click("Action 10");
+        Assert.Equal(guest.transaction.appraisedPrice_max, item.transaction.guestPrice);
+        // The guest answers in its own time and may turn the price down: the player asks again.
+        for (int i = 0; i < 30 && item.Holder != Player.gameObject; i++)
+        {
+            Wait(0.5f);
+            Assert.Same(guest, Player.guest);
+            Click("Accept");
+        }
+        Wait(0.1f);
+
+        int paid = int.Parse(Regex.Match(Alarm.text, @"(\d+)원이 차감됩니다").Groups[1].Value);
+        Assert.Equal(50000 - paid, Player.money);
+        Assert.Equal(string.Format("{0:#,###}", 50000 - paid), Text("Money"));
+        Assert.Contains(item, Player.inventory.items);
+        NoErrors();
+    }
+
+    [Fact]
+    public void BargainGaugePreviewsInTenPercentStepsAndOffersUpToTheSociabilityLevel()
+    {
+        NewGame();
+        OpenShopForGuest();
+        Appraise();
+        Item item = Player.transaction.item;
+        int price = item.transaction.finalPrice;
+
+        Click("Bargain Up");
+        Click("Bargain Up");
+        Assert.Equal((int)(price * 1.2f), Find("Owner mask").GetComponent<UI_moneyGraph>().offerPrice);
+        Assert.Equal(price, item.transaction.finalPrice);
+        Click("Bargain Offer");
+        Assert.Equal((int)(price * 1.2f), item.transaction.ownerPrice);
+        Assert.Equal("흠, " + item.transaction.ownerPrice + "요?", Text("Dialogue"));
+        Click("Bargain Offer");
+        Assert.Equal("이제 떠보는건 그만하시죠.", Text("Dialogue"));
+
+        Hover("Rate 10");
+        Assert.Equal(string.Format("{0:#,###}", (int)(item.transaction.ownerPrice * 1.1)), Text("Final Price"));
+        Click("Action 10");
+        Assert.NotEqual(item.transaction.ownerPrice, item.transaction.finalPrice);
+        Wait(0.5f);
+        Click("Rate 0 Toggle");
+        Assert.Equal(item.transaction.ownerPrice, item.transaction.finalPrice);
+    }
+
+    [Fact]
+    public void SheetShowsEstimatesAndCountsAndKeepsThemForAReturningGuest()
+    {
+        NewGame();
+        Guest first = OpenShopForGuest();
+        Item item = Player.transaction.item;
+        Assert.Equal("1", Text("Visited time"));
+        Appraise();
+        Assert.Equal("1", Text("Preserve time"));
+        Assert.Equal("0", Text("Bargain time"));
+        UI_moneyGraph owner = Find("Owner mask").GetComponent<UI_moneyGraph>();
+        (int min, int max, int offer) = (owner.appraise_min, owner.appraise_max, owner.offerPrice);
+        Assert.Equal(string.Format("{0:#,###}", min) + System.Environment.NewLine + "최소", Text("Owner mask Min Text"));
+        Assert.Equal(offer.ToString(), Text("Owner mask Offer"));
+
+        // The same guest comes back with the same item: its counts and estimates come back.
+        Click("Action 12");
+        WaitUntil(() => Player.guest == null);
+        WaitUntil(() => Player.guest == first && Player.transaction.item == item, 120);
+        Wait(1.1f);
+
+        Assert.Equal("2", Text("Visited time"));
+        Assert.Equal("1", Text("Preserve time"));
+        Assert.Equal((min, max, offer), (owner.appraise_min, owner.appraise_max, owner.offerPrice));
+    }
+
+    [Fact]
+    public void DialogueAlarmsInTheirColoursOnceTheOwnerIsFreeAndMoney()
+    {
+        NewGame();
+        Click("Day Start Button");
+        Click("Action 1");
+        Wait(0.1f);
+        Assert.Equal("명성 +0.2" + System.Environment.NewLine + "도덕 +0.2", Alarm.text);
+        Assert.Equal(new Color(0f, 0.6f, 0f), Alarm.color);
+        Assert.Null(Find("Alarm Text"));
+        Wait(10);
+        Assert.NotNull(Find("Alarm Text"));
+
+        Click("Action 2");
+        Wait(0.1f);
+        Assert.Equal(new Color(0.6f, 0f, 0f), Alarm.color);
+        Wait(10);
+        Player.UpdateAlarm("거래 정보 갱신", 0);
+        Player.UpdateSpeak("안녕하세요");
+        Wait(0.1f);
+        Assert.Equal(Color.black, Alarm.color);
+        Assert.Equal("안녕하세요", Text("Dialogue"));
+        Assert.Equal("50,000", Text("Money"));
+    }
+
+    [Fact]
+    public void BlindPanelZoomsInAndClosingTheShopZoomsOut()
+    {
+        NewGame();
+        OpenShopForGuest();
+        CinemachineVirtualCamera camera = Find("Camera 2 - Blind").GetComponent<CinemachineVirtualCamera>();
+
+        Click("BlindPanel");
+        Wait(0.1f);
+        Assert.Equal(12, camera.Priority);
+        Assert.NotNull(Find("Price Thinking"));
+        Assert.Contains("SheetZoomIn", Find("Guest O").GetComponent<Animation>().played);
+
+        Click("BlindPanelOut");
+        Wait(0.1f);
+        Assert.Equal(5, camera.Priority);
+        Assert.Null(Find("Price Thinking"));
+
+        Click("Talking Guest");
+        Wait(0.1f);
+        Assert.Equal(12, camera.Priority);
+        Click("Door Sign");
+        Wait(2.1f);
+        Assert.Equal(5, camera.Priority);
+    }
+}
