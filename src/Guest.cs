@@ -543,10 +543,11 @@ public class Guest : CharacterAgent
         //페널티
         AddReward(reward17_ExitStore);
 
-        // 오픈 딜레이 : 1초
+        // 오픈 딜레이 : 1초, then the shop is as open as it was
+        bool open = dayEventManager.openState;
         dayEventManager.openState = false;
         yield return new WaitForSeconds(1.0f);
-        dayEventManager.openState = true;
+        dayEventManager.openState = open;
     }
     public void ExitStore()
     {
