@@ -109,7 +109,7 @@ public class DealTests : Play
         Player.UpdateSpeak("안녕하세요");
         Wait(0.1f);
         Assert.Equal(Color.black, Alarm.color);
-        Assert.Equal("안녕하세요", Text("Dialogue"));
+        Assert.Equal("안녕하세요", Speech.text);
         Assert.Equal("50,000", Text("Money"));
     }
 

@@ -69,7 +69,12 @@ public abstract class Play : IDisposable
     }
 
     /// <summary>The alarm's text, also while its box is hidden.</summary>
-    protected static Text Alarm => (Text)typeof(Player).GetField("AlarmText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<Player>());
+    protected static Text Alarm => PlayerText("AlarmText");
+
+    /// <summary>The dialogue's text, also while its box is hidden.</summary>
+    protected static Text Speech => PlayerText("DialogueText");
+
+    static Text PlayerText(string field) => (Text)typeof(Player).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<Player>());
 
     protected static Owner Player => Find("Player(Owner)").GetComponent<Owner>();
 
