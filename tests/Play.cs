@@ -121,13 +121,13 @@ public abstract class Play : IDisposable
 
     /// <summary>A saved game of that day, written with the game's own save classes: the player and three
     /// rivals, four guests, no items.</summary>
-    protected static void WriteSave(int day, int playerMoney)
+    protected static void WriteSave(int day, int playerMoney, int playerLevel = 1)
     {
         WriteData("DayData", JsonUtility.ToJson(new DataManager.BasicData { day = day, time = "2026-12-01 09:30:00" }));
         DataManager.OwnerData[] owners = new[] { "Player(Owner)", "Owner 0", "Owner 1", "Owner 2" }.Select((name, i) => new DataManager.OwnerData
         {
             name = name,
-            abilities = new CharacterAgent.Abilities(1 + i),
+            abilities = new CharacterAgent.Abilities(i == 0 ? playerLevel : 1 + i),
             dealCount = i,
             money = i == 0 ? playerMoney : 5000 + i,
             guestInfo = new CharacterAgent.Status[0],
