@@ -54,5 +54,10 @@ public class OpeningTests : Play
         Click("Door Sign");
         Wait(2.1f);
         Assert.False(Days.openState);
+        // Closed stays closed when the last guest is sent out.
+        Click("Action 12");
+        WaitUntil(() => Player.guest == null);
+        Wait(1.1f);
+        Assert.False(Days.openState);
     }
 }

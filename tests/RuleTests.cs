@@ -130,6 +130,19 @@ public class RuleTests : Play
     }
 
     [Fact]
+    public void RepairAddsTheRepairLevelUpToTenAndOnlyForTheHolder()
+    {
+        NewGame();
+        Item item = GiveItem();
+        item.Condition = 8.5f;
+        Find("Owner 0").GetComponent<Owner>().Repair(item, 3);
+        Assert.Equal(8.5f, item.Condition);
+
+        Player.Repair(item, 3);
+        Assert.Equal(10f, item.Condition);
+    }
+
+    [Fact]
     public void RentGrowsTwoHundredADayAndBankruptsBelowZero()
     {
         NewGame();
