@@ -47,7 +47,20 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToArray())
+            ClearScene();
+            input.Clear();
+            pointerTarget = null;
+            Scene = null;
+            FrameCount = 0;
+            Time.Reset();
+            Application.isQuitting = false;
+            Debug.Clear();
+        }
+
+        /// <summary>Every scene object, routine, Invoke and pending load goes.</summary>
+        static void ClearScene()
+        {
+            foreach (GameObject go in objects)
                 MarkDestroyed(go);
             objects.Clear();
             byName.Clear();
@@ -55,16 +68,9 @@ namespace UnityEngine
             toDestroy.Clear();
             routines.Clear();
             invokes.Clear();
-            input.Clear();
             hovered = null;
-            pointerTarget = null;
             pendingScene = null;
             pendingAsync = null;
-            Scene = null;
-            FrameCount = 0;
-            Time.Reset();
-            Application.isQuitting = false;
-            Debug.Clear();
         }
 
         /// <summary>A GameObject outside the scene, for Instantiate to copy.</summary>
@@ -378,17 +384,7 @@ namespace UnityEngine
         /// <summary>Loads a scene now: the old scene's objects, routines and Invokes go.</summary>
         public static void Load(string scene)
         {
-            foreach (GameObject go in objects)
-                MarkDestroyed(go);
-            objects.Clear();
-            byName.Clear();
-            behaviours.Clear();
-            toDestroy.Clear();
-            routines.Clear();
-            invokes.Clear();
-            hovered = null;
-            pendingScene = null;
-            pendingAsync = null;
+            ClearScene();
             Scene = scene;
             building = true;
             try

@@ -183,20 +183,21 @@ namespace UnityEngine
 
         public static void Log(object message)
         {
-            string s = message?.ToString() ?? "Null";
-            if (s == lastLog)
-                return;
-            lastLog = s;
-            Console.Out.WriteLine(s);
+            Print(Console.Out, ref lastLog, message);
         }
 
         public static void LogError(object message)
         {
+            Print(Console.Error, ref lastError, message);
+        }
+
+        static void Print(System.IO.TextWriter writer, ref string last, object message)
+        {
             string s = message?.ToString() ?? "Null";
-            if (s == lastError)
+            if (s == last)
                 return;
-            lastError = s;
-            Console.Error.WriteLine(s);
+            last = s;
+            writer.WriteLine(s);
         }
 
         internal static void Clear() { lastLog = lastError = null; }
