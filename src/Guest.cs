@@ -543,7 +543,8 @@ public class Guest : CharacterAgent
         //페널티
         AddReward(reward17_ExitStore);
 
-        // 오픈 딜레이 : 1초, then the shop is as open as it was
+        // 오픈 딜레이 : 1초
+        // The door pauses for a second, then is as open as it was.
         bool open = dayEventManager.openState;
         dayEventManager.openState = false;
         yield return new WaitForSeconds(1.0f);
