@@ -27,8 +27,6 @@ namespace UnityEngine
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-        public override string ToString() { return "(" + x + ", " + y + ")"; }
     }
 
     public struct Vector3
@@ -43,8 +41,6 @@ namespace UnityEngine
         }
 
         public static Vector3 back { get { return new Vector3(0, 0, -1); } }
-
-        public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
     }
 
     /// <summary>A stored rotation: w + xi + yj + zk.</summary>
@@ -111,8 +107,6 @@ namespace UnityEngine
                 : hp < 4 ? (0f, x, c) : hp < 5 ? (x, 0f, c) : (c, 0f, x);
             return new Color(r + m, g + m, b + m);
         }
-
-        public override string ToString() { return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
     }
 
     public struct Rect
@@ -205,7 +199,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static Vector3 mousePosition { get; set; }
+        public static Vector3 mousePosition { get; }
 
         /// <summary>True in the frame of a host click.</summary>
         public static bool GetMouseButtonDown(int button) { return button == 0 && Engine.mouseDown; }
