@@ -138,15 +138,19 @@ namespace UnityEngine
         static void Wake(Component c)
         {
             if (c is MonoBehaviour b && c.owner.activeInHierarchy)
+                Enable(b);
+        }
+
+        /// <summary>Awake the first time, then OnEnable if the behaviour is enabled.</summary>
+        static void Enable(MonoBehaviour b)
+        {
+            if (!b.awoken)
             {
-                if (!b.awoken)
-                {
-                    b.awoken = true;
-                    Send(b, "Awake");
-                }
-                if (b.enabledFlag)
-                    Send(b, "OnEnable");
+                b.awoken = true;
+                Send(b, "Awake");
             }
+            if (b.enabledFlag)
+                Send(b, "OnEnable");
         }
 
         internal static void SetEnabled(Behaviour b, bool value)
@@ -156,12 +160,10 @@ namespace UnityEngine
             b.enabledFlag = value;
             if (b is MonoBehaviour m && b.owner.activeInHierarchy && b.owner.inScene && !building)
             {
-                if (value && !m.awoken)
-                {
-                    m.awoken = true;
-                    Send(m, "Awake");
-                }
-                Send(m, value ? "OnEnable" : "OnDisable");
+                if (value)
+                    Enable(m);
+                else
+                    Send(m, "OnDisable");
             }
         }
 
@@ -181,15 +183,7 @@ namespace UnityEngine
                 if (b.owner.activeInHierarchy != value)
                     continue;
                 if (value)
-                {
-                    if (!b.awoken)
-                    {
-                        b.awoken = true;
-                        Send(b, "Awake");
-                    }
-                    if (b.enabledFlag)
-                        Send(b, "OnEnable");
-                }
+                    Enable(b);
                 else
                 {
                     // Coroutines stop with their object; Invokes go on.
@@ -435,10 +429,9 @@ namespace UnityEngine
             foreach (MonoBehaviour b in behaviours.ToArray())
                 if (b.started && b.isActiveAndEnabled)
                     Send(b, "Update");
-            if (hovered != null && !hovered.destroyed && hovered.activeInHierarchy)
-                foreach (MonoBehaviour b in hovered.GetAll<MonoBehaviour>().Where(x => x.owner == hovered).ToArray())
-                    if (b.isActiveAndEnabled)
-                        Send(b, "OnMouseOver");
+            if (hovered != null && !hovered.destroyed)
+                foreach (MonoBehaviour b in Handlers<MonoBehaviour>(hovered).ToArray())
+                    Send(b, "OnMouseOver");
 
             // 5. due Invokes, then coroutines
             foreach (var call in invokes.Where(i => i.due <= Time.time + 1e-6).OrderBy(i => i.due).ToArray())
