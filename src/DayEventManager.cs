@@ -204,6 +204,7 @@ public class DayEventManager : MonoBehaviour
             playTurn++;
             Invoke("DayCountAgent", 0.1f);
             openState = false;
+            FindObjectOfType<DoorFlip>().FlipToClose();
             if(FindObjectOfType<BlindUI>().State)
             {
                 FindObjectOfType<BlindUI>().ZoomReverse();

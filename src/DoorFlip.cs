@@ -8,7 +8,7 @@ public class DoorFlip : MonoBehaviour
     public Sprite open;
     public Sprite close;
     /// <summary>
-    /// Tracks the sign's own state right away; the day manager's copy only flips two seconds later.
+    /// Tracks the sign's own state right away; the day manager's copy follows two seconds later.
     /// </summary>
     public bool openState;
 
@@ -81,12 +81,11 @@ public class DoorFlip : MonoBehaviour
     }
 
     /// <summary>
-    /// Flips the day manager's flag rather than setting it, so every click must start exactly one
-    /// of these.
+    /// Sets the day manager's flag to the sign's state as it is then, so the two always agree.
     /// </summary>
     private IEnumerator reverseOpenstate()
     {
         yield return new WaitForSeconds(2.0f);
-        m_dayEventManager.openState = !m_dayEventManager.openState;
+        m_dayEventManager.openState = openState;
     }
 }

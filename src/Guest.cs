@@ -463,12 +463,16 @@ public class Guest : CharacterAgent
             transaction.item.transaction.owner = owner;
             transaction.item.transaction.isItemGuests = true;
             owner.transaction.item = transaction.item;
+            // The visit is recorded at once, so a guest sent out in its first second leaves it too.
+            if (owner.name == "Player(Owner)")
+                owner.CheckRecord(name);
             state.ActingGuestIn();
             owner.UpdateSpeak("반갑습니다. " + transaction.item.name + "를 팔러 왔어요. 한번 살펴 봐 주시겠어요? ");
             
             yield return new WaitForSeconds(0.5f);
 
-            Debug.Log(this.name + " enters the " + transaction.item.transaction.owner.name + "'s Shop to sell");
+            // Named from n: a rival may already have sent the guest out.
+            Debug.Log(this.name + " enters the " + dayEventManager.owner[n].name + "'s Shop to sell");
 
             // Appraisals stop after five per transaction.
             if (transaction.appraisalCount < 5)
@@ -493,7 +497,6 @@ public class Guest : CharacterAgent
             {
                 transaction.item.GetComponent<Animation>().Play("ShowItemOnDesk");
             }
-            owner.CheckRecord(name);
             owner.UpdateSheet();
             owner.UpdateAlarm("방문객 정보 갱신", 0);
         }
@@ -506,6 +509,14 @@ public class Guest : CharacterAgent
         Item item = transaction.item;
         if (own.name == "Player(Owner)")
             own.UpdateRecord(name);
+        // Guest and owner are busy while the guest says goodbye, so neither agrees, pays or sends
+        // the guest out again.
+        timerTime = 3;
+        timer = true;
+        state.ActingGuestIn();
+        own.timerTime = 3;
+        own.timer = true;
+        own.state.ActingGuestIn();
     
         yield return new WaitForSeconds(2.5f);
         state.Waiting();
@@ -544,11 +555,10 @@ public class Guest : CharacterAgent
         AddReward(reward17_ExitStore);
 
         // 오픈 딜레이 : 1초
-        // The door pauses for a second, then is as open as it was.
-        bool open = dayEventManager.openState;
+        // The door pauses for a second, then is as open as the sign shows.
         dayEventManager.openState = false;
         yield return new WaitForSeconds(1.0f);
-        dayEventManager.openState = open;
+        dayEventManager.openState = FindObjectOfType<DoorFlip>().openState;
     }
     public void ExitStore()
     {

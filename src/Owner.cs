@@ -574,7 +574,10 @@ public class Owner : CharacterAgent
                         UpdateSpeak("이렇게 손님을 내보낸다구요?");
                         status.reputation -= 0.3f;
                         UpdateAlarm("손님이 퇴장합니다" + Environment.NewLine + "명성 -0.3", 2);
-                        StartCoroutine(guest.ExitStore_P());
+                        if (name == "Player(Owner)")
+                            StartCoroutine(guest.ExitStore_P());
+                        else
+                            guest.ExitStore();
                     }
                     if (name == "Player(Owner)")
                     {

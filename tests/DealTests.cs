@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Cinemachine;
 using UnityEngine;
@@ -66,26 +67,34 @@ public class DealTests : Play
     public void SheetShowsEstimatesAndCountsAndKeepsThemForAReturningGuest()
     {
         NewGame();
-        Guest first = OpenShopForGuest();
-        Item item = Player.transaction.item;
+        OpenShopForGuest();
         Assert.Equal("1", Text("Visited time"));
-        Appraise();
-        Assert.Equal("1", Text("Preserve time"));
-        Assert.Equal("0", Text("Bargain time"));
         UI_moneyGraph owner = Find("Owner mask").GetComponent<UI_moneyGraph>();
-        (int min, int max, int offer) = (owner.appraise_min, owner.appraise_max, owner.offerPrice);
-        Assert.Equal(string.Format("{0:#,###}", min) + System.Environment.NewLine + "최소", Text("Owner mask Min Text"));
-        Assert.Equal(offer.ToString(), Text("Owner mask Offer"));
+        var sheets = new Dictionary<(Guest, Item), (int, int, int)>();
+        var visits = new Dictionary<Guest, int>();
 
-        // The same guest comes back with the same item: its counts and estimates come back.
-        Click("Action 12");
-        WaitUntil(() => Player.guest == null);
-        WaitUntil(() => Player.guest == first && Player.transaction.item == item, 120);
-        Wait(1.1f);
+        // Each guest is appraised and sent out, until one comes back with the same item: its counts
+        // and estimates come back.
+        while (!sheets.ContainsKey((Player.guest, Player.transaction.item)))
+        {
+            visits[Player.guest] = visits.GetValueOrDefault(Player.guest) + 1;
+            Assert.Equal(visits[Player.guest].ToString(), Text("Visited time"));
+            Appraise();
+            Assert.Equal("1", Text("Preserve time"));
+            Assert.Equal("0", Text("Bargain time"));
+            sheets[(Player.guest, Player.transaction.item)] = (owner.appraise_min, owner.appraise_max, owner.offerPrice);
+            Assert.Equal(string.Format("{0:#,###}", owner.appraise_min) + System.Environment.NewLine + "최소", Text("Owner mask Min Text"));
+            Assert.Equal(owner.offerPrice.ToString(), Text("Owner mask Offer"));
 
-        Assert.Equal("2", Text("Visited time"));
+            Click("Action 12");
+            WaitUntil(() => Player.guest == null);
+            WaitUntil(() => Player.guest != null, 120);
+            Wait(1.1f);
+        }
+
+        Assert.Equal((visits[Player.guest] + 1).ToString(), Text("Visited time"));
         Assert.Equal("1", Text("Preserve time"));
-        Assert.Equal((min, max, offer), (owner.appraise_min, owner.appraise_max, owner.offerPrice));
+        Assert.Equal(sheets[(Player.guest, Player.transaction.item)], (owner.appraise_min, owner.appraise_max, owner.offerPrice));
     }
 
     [Fact]

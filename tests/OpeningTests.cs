@@ -60,4 +60,55 @@ public class OpeningTests : Play
         Wait(1.1f);
         Assert.False(Days.openState);
     }
+
+    [Fact]
+    public void DoorFollowsTheSignThroughRivalsSendOutsARepeatedExitAndTheNextDay()
+    {
+        NewGame();
+        DoorFlip sign = Object.FindObjectOfType<DoorFlip>();
+        Guest guest = OpenShopForGuest();
+        // The player's guest stays unappraised, so only rivals send guests out.
+        for (float waited = 0; waited < 100; waited += Engine.FrameTime)
+        {
+            Engine.Frame();
+            Assert.True(Days.openState && sign.openState, "shut at " + Days.playTime);
+        }
+        Assert.Contains("exits the Owner ", Log.ToString());
+
+        // Action 12 again during the goodbye sends nobody out twice.
+        Click("Action 12");
+        Wait(0.5f);
+        Click("Action 12");
+        Assert.Equal(1.7f, Player.status.reputation, 3);
+        WaitUntil(() => guest.owner == null);
+        Assert.False(Days.openState);
+        Wait(1.1f);
+        Assert.True(Days.openState);
+        Wait(2);
+        Assert.True(Days.openState);
+
+        WaitUntil(() => Days.process == 3, 370);
+        Assert.False(sign.openState);
+        WaitUntil(() => Days.process == 1);
+        Click("Day Start Button");
+        Click("Door Sign");
+        Wait(2.1f);
+        Assert.True(Days.openState && sign.openState);
+    }
+
+    [Fact]
+    public void AGuestSentOutInItsFirstSecondLeavesAndItsVisitCounts()
+    {
+        NewGame();
+        Click("Day Start Button");
+        Click("Door Sign");
+        WaitUntil(() => Player.guest != null);
+        Guest guest = Player.guest;
+        Click("Action 12");
+        Wait(3);
+
+        Assert.Null(Player.guest);
+        Assert.Equal("1", Text("Visited time"));
+        NoErrors();
+    }
 }
