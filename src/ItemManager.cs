@@ -75,9 +75,9 @@ public class ItemManager : MonoBehaviour
                 }
                 //보유량 줄이기, 하나씩 땡기기
                 old_owner.inventory.itemCount--;
-                if(k < old_owner.inventory.itemCount) {
+                if(k <= old_owner.inventory.itemCount) {
                     // Shifts the later items left by one to close the gap; the last slot is then
-                    // cleared.
+                    // cleared, also when the item itself was the last one.
                     for(int j = k; j < old_owner.inventory.itemCount; j++) {
                         old_owner.inventory.items[j] = old_owner.inventory.items[j + 1];
                         old_owner.inventory.items[j + 1] = null;

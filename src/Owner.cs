@@ -300,6 +300,7 @@ public class Owner : CharacterAgent
                     inventoryPlus.items[i] = inventory.items[i];
                 }
                 inventory = inventoryPlus;
+                inventory.SortInventory();
 
                 dayEventManager.playerSelection = false;
             }

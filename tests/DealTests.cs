@@ -19,19 +19,44 @@ public class DealTests : Play
 
         Click("Action 10");
         Assert.Equal(guest.transaction.appraisedPrice_max, item.transaction.guestPrice);
-        // The guest answers in its own time and may turn the price down: the player asks again.
-        for (int i = 0; i < 30 && item.Holder != Player.gameObject; i++)
-        {
-            Wait(0.5f);
-            Assert.Same(guest, Player.guest);
-            Click("Accept");
-        }
-        Wait(0.1f);
+        item = Buy();
 
         int paid = int.Parse(Regex.Match(Alarm.text, @"(\d+)원이 차감됩니다").Groups[1].Value);
         Assert.Equal(50000 - paid, Player.money);
         Assert.Equal(string.Format("{0:#,###}", 50000 - paid), Text("Money"));
         Assert.Contains(item, Player.inventory.items);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AnUpgradeKeepsTheItemsHeldAndAClosedDealIsPaidOnce()
+    {
+        NewGame();
+        OpenShopForGuest();
+        Appraise();
+        Item first = Buy();
+        WaitUntil(() => Days.process == 3, 370);
+        WaitUntil(() => Days.process == 1);
+        Wait(0.5f);
+        foreach (string level in new[] { "Level 1", "Level 1", "Level 4" })
+        {
+            Click(level);
+            Wait(0.1f);
+            Assert.Same(first, Player.inventory.items[0]);
+        }
+        Assert.Equal("1/3", Text("Item Num"));
+
+        // Accept during the guest's goodbye after a deal does nothing.
+        OpenShopForGuest();
+        Appraise();
+        Item second = Buy();
+        int money = Player.money;
+        Click("Accept");
+        Wait(1);
+        Click("Accept");
+        Wait(2);
+        Assert.Equal(money, Player.money);
+        Assert.Equal(new[] { first, second, null }, Player.inventory.items);
         NoErrors();
     }
 

@@ -119,6 +119,28 @@ public abstract class Play : IDisposable
         Wait(0.5f);
     }
 
+    /// <summary>Presses Accept until the guest agrees too (it answers in its own time and may turn the
+    /// price down); a guest that leaves first is replaced by the next, appraised. Returns the item bought.</summary>
+    protected static Item Buy()
+    {
+        Item item = Player.transaction.item;
+        for (int i = 0; item.Holder != Player.gameObject; i++)
+        {
+            Assert.True(i < 300, "no guest sold");
+            if (Player.transaction.item != item)
+            {
+                WaitUntil(() => Player.guest != null, 120);
+                Wait(1.1f);
+                item = Player.transaction.item;
+                Appraise();
+            }
+            Wait(0.5f);
+            Click("Accept");
+        }
+        Wait(0.1f);
+        return item;
+    }
+
     /// <summary>A saved game of that day, written with the game's own save classes: the player and three
     /// rivals, four guests, no items.</summary>
     protected static void WriteSave(int day, int playerMoney, int playerLevel = 1)

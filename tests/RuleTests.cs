@@ -107,6 +107,25 @@ public class RuleTests : Play
     }
 
     [Fact]
+    public void ASoldItemLeavesItsSellersListFromTheFrontOrTheEnd()
+    {
+        NewGame();
+        ItemManager items = Object.FindObjectOfType<ItemManager>();
+        Guest seller = Object.FindObjectsOfType<Guest>().First(g => g.inventory.itemCount >= 2);
+        int count = seller.inventory.itemCount;
+        Item first = seller.inventory.items[0], last = seller.inventory.items[count - 1];
+
+        items.UpdateHolder(last, Player.gameObject);
+        items.UpdateHolder(first, Find("Owner 0"));
+        seller.inventory.SortInventory();
+
+        Assert.Equal(count - 2, seller.inventory.itemCount);
+        Assert.DoesNotContain(first, seller.inventory.items);
+        Assert.DoesNotContain(last, seller.inventory.items);
+        Assert.Equal(new[] { last }, Player.inventory.items);
+    }
+
+    [Fact]
     public void SellingOffPaysPriceTimesSellingLevelOnlyForTheHoldersItemsOffTheDesk()
     {
         NewGame();
