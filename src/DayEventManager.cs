@@ -69,6 +69,7 @@ public class DayEventManager : MonoBehaviour
             dataManager.ownerData = JsonHelper.FromJson<DataManager.OwnerData>(dataManager.LoadJsonFile("./Data", "OwnerData"));
             dataManager.guestData = JsonHelper.FromJson<DataManager.GuestData>(dataManager.LoadJsonFile("./Data", "GuestData"));
             dataManager.itemData = JsonHelper.FromJson<DataManager.ItemData>(dataManager.LoadJsonFile("./Data", "ItemData"));
+            dataManager.endingData = JsonUtility.FromJson<DataManager.EndingData>(dataManager.LoadJsonFile("./Data", "PlayData"));
             // Creates one fewer owner than were saved, since the player owner is assumed to be in
             // the scene already. LoadData matches objects to save entries by index.
             for(int i = 0; i < dataManager.ownerData.Length - 1; i++)
@@ -115,9 +116,10 @@ public class DayEventManager : MonoBehaviour
         playTurn = 1;
         if(loadGameFromData)
         {
+            // The items wait, held by nobody, for LoadData to hand them to their saved holders.
             for (int i = 0; i < dataManager.itemData.Length; i++)
             {
-                m_itemManager.Generate();
+                Instantiate(m_itemManager.itemPrefab, GameObject.Find("Item on Inventory").transform);
             }
             // The delay lets the objects created this frame start up before LoadData writes saved
             // values over them.
@@ -150,6 +152,7 @@ public class DayEventManager : MonoBehaviour
                 // cycle while the fade runs.
                 if(playTurn > 20)
                 {
+                    dataManager.endingData.UpdateData(playTurn - 1, owner[0].GetComponent<Owner>().money);
                     dataManager.Save();
                     StopAllCoroutines();
                     StartCoroutine(ToEndingScene());
@@ -345,6 +348,7 @@ public class DayEventManager : MonoBehaviour
         {
             owner[i].name = dataManager.ownerData[i].name;
             owner[i].GetComponent<Owner>().abilities = dataManager.ownerData[i].abilities;
+            owner[i].GetComponent<Owner>().inventory = new CharacterAgent.Inventory(dataManager.ownerData[i].abilities.stockMax.level);
             owner[i].GetComponent<Owner>().dealCount = dataManager.ownerData[i].dealCount;
             owner[i].GetComponent<Owner>().money = dataManager.ownerData[i].money;
             owner[i].GetComponent<Owner>().guestInfo = dataManager.ownerData[i].guestInfo;
@@ -355,6 +359,7 @@ public class DayEventManager : MonoBehaviour
         {
             guest[i].name = dataManager.guestData[i].name;
             guest[i].GetComponent<Guest>().abilities = dataManager.guestData[i].abilities;
+            guest[i].GetComponent<Guest>().inventory = new CharacterAgent.Inventory(dataManager.guestData[i].abilities.stockMax.level);
             guest[i].GetComponent<Guest>().dealCount = dataManager.guestData[i].dealCount;
             guest[i].GetComponent<Guest>().money = dataManager.guestData[i].money;
         }
@@ -365,6 +370,8 @@ public class DayEventManager : MonoBehaviour
         for (int i = 0; i < item.Length; i++)
         {
             item[i].name = dataManager.itemData[i].name;
+            // The sprite is the one the name ends with, e.g. "3_cup".
+            item[i].GetComponent<SpriteRenderer>().sprite = System.Array.Find(m_itemManager.itemSprite, sprite => item[i].name.EndsWith("_" + sprite.name));
             item[i].GetComponent<Item>().Price_orig = dataManager.itemData[i].Price_orig;
             item[i].GetComponent<Item>().Popularity = dataManager.itemData[i].Popularity;
             item[i].GetComponent<Item>().ModelYear = dataManager.itemData[i].ModelYear;

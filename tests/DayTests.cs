@@ -88,6 +88,7 @@ public class DayTests : Play
         WaitUntil(() => fading.color.a > 0.5f, 10);
         Assert.True(Find("Fading Text").GetComponent<Text>().enabled);
         WaitUntil(() => Engine.Scene == "Ending", 10);
+        Assert.Equal(Enumerable.Range(1, 20).Select(day => day + "일"), Texts("Date(Clone)"));
     }
 
     [Fact]

@@ -142,7 +142,7 @@ public abstract class Play : IDisposable
     }
 
     /// <summary>A saved game of that day, written with the game's own save classes: the player and three
-    /// rivals, four guests, no items.</summary>
+    /// rivals, four guests, no items, 50,000 on each day before.</summary>
     protected static void WriteSave(int day, int playerMoney, int playerLevel = 1)
     {
         WriteData("DayData", JsonUtility.ToJson(new DataManager.BasicData { day = day, time = "2026-12-01 09:30:00" }));
@@ -165,6 +165,7 @@ public abstract class Play : IDisposable
         }).ToArray();
         WriteData("GuestData", JsonHelper.ToJson(guests));
         WriteData("ItemData", JsonHelper.ToJson(new DataManager.ItemData[0]));
+        WriteData("PlayData", JsonUtility.ToJson(new DataManager.EndingData { profit = Enumerable.Repeat(50000, day - 1).ToArray(), day = day - 1 }));
     }
 
     /// <summary>Title: Continue, to the opening of the saved day.</summary>

@@ -63,6 +63,31 @@ public class TitleTests : Play
     }
 
     [Fact]
+    public void ContinueBringsBackTheBoughtItemAndKeepsEachDaysMoney()
+    {
+        NewGame();
+        OpenShopForGuest();
+        Appraise();
+        Item bought = Buy();
+        WaitUntil(() => Days.process == 3, 370);
+        Wait(2);
+        (string name, float condition, int money) = (bought.name, bought.Condition, Player.money);
+
+        Continue();
+        Item item = Player.inventory.items[0];
+        Assert.Equal((name, condition), (item.name, item.Condition));
+        Assert.Same(Player.gameObject, item.Holder);
+        Assert.DoesNotContain(Object.FindObjectsOfType<Guest>(), guest => guest.inventory.items.Contains(item));
+        Assert.Equal("1/1", Text("Item Num"));
+        Assert.Same(item, Find("Inventory Item(Clone)").GetComponent<InventoryItem>().item);
+
+        Click("Day Start Button");
+        WaitUntil(() => Days.process == 3, 370);
+        Wait(0.5f);
+        Assert.Equal(new[] { money, Player.money }, Object.FindObjectOfType<DataManager>().endingData.profit);
+    }
+
+    [Fact]
     public void ExitEndsTheProgram()
     {
         Load("Title");
