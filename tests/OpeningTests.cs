@@ -103,7 +103,6 @@ public class OpeningTests : Play
         Click("Day Start Button");
         Click("Door Sign");
         WaitUntil(() => Player.guest != null);
-        Guest guest = Player.guest;
         Click("Action 12");
         Wait(3);
 
