@@ -463,7 +463,13 @@ public class Guest : CharacterAgent
             transaction.item.transaction.owner = owner;
             transaction.item.transaction.isItemGuests = true;
             owner.transaction.item = transaction.item;
-            // The visit is recorded at once, so a guest sent out in its first second leaves it too.
+            // Appraisals stop after five per transaction.
+            if (transaction.appraisalCount < 5)
+            {
+                transaction.AppraiseItem(abilities.appraisal.level);
+            }
+            // The visit is recorded at once, so a guest sent out in its first second leaves it too;
+            // on a return visit the saved estimates replace the appraisal above.
             if (owner.name == "Player(Owner)")
                 owner.CheckRecord(name);
             state.ActingGuestIn();
@@ -474,11 +480,6 @@ public class Guest : CharacterAgent
             // Named from n: a rival may already have sent the guest out.
             Debug.Log(this.name + " enters the " + dayEventManager.owner[n].name + "'s Shop to sell");
 
-            // Appraisals stop after five per transaction.
-            if (transaction.appraisalCount < 5)
-            {
-                transaction.AppraiseItem(abilities.appraisal.level);
-            }
             yield return new WaitForSeconds(0.5f);
         }
         else

@@ -94,8 +94,8 @@ public class DealTests : Play
         NewGame();
         OpenShopForGuest();
         Assert.Equal("1", Text("Visited time"));
-        UI_moneyGraph owner = Find("Owner mask").GetComponent<UI_moneyGraph>();
-        var sheets = new Dictionary<(Guest, Item), (int, int, int)>();
+        UI_moneyGraph owner = Find("Owner mask").GetComponent<UI_moneyGraph>(), guestMask = Find("Guest mask").GetComponent<UI_moneyGraph>();
+        var sheets = new Dictionary<(Guest, Item), (int, int, int, int, int)>();
         var visits = new Dictionary<Guest, int>();
 
         // Each guest is appraised and sent out, until one comes back with the same item: its counts
@@ -107,7 +107,7 @@ public class DealTests : Play
             Appraise();
             Assert.Equal("1", Text("Preserve time"));
             Assert.Equal("0", Text("Bargain time"));
-            sheets[(Player.guest, Player.transaction.item)] = (owner.appraise_min, owner.appraise_max, owner.offerPrice);
+            sheets[(Player.guest, Player.transaction.item)] = (owner.appraise_min, owner.appraise_max, owner.offerPrice, guestMask.appraise_min, guestMask.appraise_max);
             Assert.Equal(string.Format("{0:#,###}", owner.appraise_min) + System.Environment.NewLine + "최소", Text("Owner mask Min Text"));
             Assert.Equal(owner.offerPrice.ToString(), Text("Owner mask Offer"));
 
@@ -119,7 +119,7 @@ public class DealTests : Play
 
         Assert.Equal((visits[Player.guest] + 1).ToString(), Text("Visited time"));
         Assert.Equal("1", Text("Preserve time"));
-        Assert.Equal(sheets[(Player.guest, Player.transaction.item)], (owner.appraise_min, owner.appraise_max, owner.offerPrice));
+        Assert.Equal(sheets[(Player.guest, Player.transaction.item)], (owner.appraise_min, owner.appraise_max, owner.offerPrice, guestMask.appraise_min, guestMask.appraise_max));
     }
 
     [Fact]

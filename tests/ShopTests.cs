@@ -126,14 +126,18 @@ public class ShopTests : Play
     public void ItemPriceIsItsStatsMultipliedAndItsConditionFallsDuringBusiness()
     {
         NewGame();
-        Item item = Object.FindObjectsOfType<Item>()[0];
-        float condition = item.Condition;
+        Item[] items = Object.FindObjectsOfType<Item>();
+        float[] conditions = items.Select(item => item.Condition).ToArray();
         Wait(5);
-        Assert.Equal(condition, item.Condition);
+        Assert.Equal(conditions, items.Select(item => item.Condition));
 
         Click("Day Start Button");
         Wait(10);
-        Assert.Equal(condition - 0.1f, item.Condition, 2);
-        Assert.Equal((int)(item.Popularity * item.ModelYear * item.Rarity * item.Condition), item.Price);
+        // Each item falls 0.1, but one that its holder repaired meanwhile.
+        Item[] fallen = items.Where((item, i) => item.Condition < conditions[i]).ToArray();
+        Assert.NotEmpty(fallen);
+        foreach (Item item in fallen)
+            Assert.Equal(conditions[System.Array.IndexOf(items, item)] - 0.1f, item.Condition, 2);
+        Assert.Equal((int)(fallen[0].Popularity * fallen[0].ModelYear * fallen[0].Rarity * fallen[0].Condition), fallen[0].Price);
     }
 }
