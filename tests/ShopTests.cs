@@ -134,10 +134,10 @@ public class ShopTests : Play
         Click("Day Start Button");
         Wait(10);
         // Each item falls 0.1, but one that its holder repaired meanwhile.
-        Item[] fallen = items.Where((item, i) => item.Condition < conditions[i]).ToArray();
+        int[] fallen = Enumerable.Range(0, items.Length).Where(i => items[i].Condition < conditions[i]).ToArray();
         Assert.NotEmpty(fallen);
-        foreach (Item item in fallen)
-            Assert.Equal(conditions[System.Array.IndexOf(items, item)] - 0.1f, item.Condition, 2);
-        Assert.Equal((int)(fallen[0].Popularity * fallen[0].ModelYear * fallen[0].Rarity * fallen[0].Condition), fallen[0].Price);
+        foreach (int i in fallen)
+            Assert.Equal(conditions[i] - 0.1f, items[i].Condition, 2);
+        Assert.Equal((int)(items[0].Popularity * items[0].ModelYear * items[0].Rarity * items[0].Condition), items[0].Price);
     }
 }
