@@ -27,6 +27,8 @@ public class CharacterAgent : Agent
     [Header("Day Count")]
     public int dayCount;
     public int dealCount;
+    // The clear rewards come once a day's end, on its first frame.
+    protected bool dayCleared;
 
     [Header("Monituring")]
     public Item itemPick;
@@ -586,14 +588,14 @@ public class CharacterAgent : Agent
         /// <summary>
         /// Each appraisal plus higher ability narrows the range: rate is (10 - (count + ability)) /
         /// 10, e.g. count 2 and ability 3 give 0.5, so an estimate within ±25% of Price is given a
-        /// range of ±50%.
+        /// range of ±50%. From count + ability 10 on, the range is Price itself.
         /// </summary>
         public void AppraiseItem(int ability)
         {
             if (item != null)
             {
                 int CalPrice;
-                float rate = (10 - (appraisalCount + ability)) / 10f;
+                float rate = Mathf.Max(0, (10 - (appraisalCount + ability)) / 10f);
 
                 if (rate > 0)
                 {

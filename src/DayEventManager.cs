@@ -38,6 +38,7 @@ public class DayEventManager : MonoBehaviour
     [HideInInspector]
     public float dayTime;
     bool playStart;
+    bool ending;
     public int process;
     public int playTurn;
     public bool openState;
@@ -135,13 +136,13 @@ public class DayEventManager : MonoBehaviour
             playTime = Time.time - startTime;
         }
         
-        // Update keeps running this switch every frame. Case 0 queues Opening on each frame until
-        // it sets process to 1. Case 3 starts an Ending coroutine each frame until one sets
-        // process back to 0.
+        // Update keeps running this switch every frame. Case 0 queues Opening once, and it sets
+        // process to 1. Case 3 starts one Ending coroutine, and it sets process back to 0.
         switch (process)
         {
             case 0:
-                Invoke("Opening", 0.1f);
+                if(!IsInvoking("Opening"))
+                    Invoke("Opening", 0.1f);
                 break;
             case 2:
                 Progress();
@@ -158,8 +159,9 @@ public class DayEventManager : MonoBehaviour
                     StartCoroutine(ToEndingScene());
                     process = 4;
                 }
-                else if(!isTutorial)
+                else if(!isTutorial && !ending)
                 {
+                    ending = true;
                     StartCoroutine(Ending());
                 }
                 break;
@@ -232,13 +234,14 @@ public class DayEventManager : MonoBehaviour
         {
             CaculateProfit();
             DealCountReset();
-            dataManager.Save();
             // playTurn was already raised, so playTurn - 1 is the day that just ended. owner[0] is
-            // read as the player's money.
+            // read as the player's money. It is recorded before the save writes PlayData.
             dataManager.endingData.UpdateData(playTurn - 1, owner[0].GetComponent<Owner>().money);
+            dataManager.Save();
             yield return new WaitForSeconds(1f);
         }
         process = 0;
+        ending = false;
     }
 
     public IEnumerator ToEndingScene()

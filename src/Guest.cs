@@ -96,9 +96,8 @@ public class Guest : CharacterAgent
         sensor.AddObservation(percent/100);
         if (owner !=  null) 
         {
-            // Division binds before subtraction, so only appraisedPrice_min is scaled by 100000
-            // here, not the difference.
-            sensor.AddObservation(transaction.item.transaction.finalPrice - transaction.appraisedPrice_min / 100000);
+            // The margin of the final price over the lowest estimate, scaled by 100000.
+            sensor.AddObservation((transaction.item.transaction.finalPrice - transaction.appraisedPrice_min) / 100000f);
             sensor.AddObservation((transaction.item.bargainTime)/5);
             sensor.AddObservation(state.dealAccept);
             sensor.AddObservation(owner.state.dealAccept);
@@ -175,8 +174,8 @@ public class Guest : CharacterAgent
 
         guestAction = GetAction();
         Action(guestAction);
-        // Process 3 is the end-of-day phase. The checks below run on every frame while it lasts,
-        // so any AddReward that is not followed by EndEpisode repeats on each frame.
+        // Process 3 is the end-of-day phase. The checks below run on every frame while it lasts;
+        // the clear rewards are added on its first frame only.
         if (dayEventManager.process == 3)
         {
             if (state.onBusiness) ExitStore();
@@ -208,7 +207,7 @@ public class Guest : CharacterAgent
                 AddReward(reward04_10dayFail);
                 EndEpisode();
             }
-            else if (dayCount >= 10 && dayEventManager.process == 3)
+            else if (dayCount >= 10 && !dayCleared)
             {
                 AddReward(reward02_10dayClear);
             }
@@ -217,11 +216,15 @@ public class Guest : CharacterAgent
                 AddReward(reward05_20dayFail);
                 EndEpisode();
             }
-            else if (dayCount >= 20 && dayEventManager.process == 3)
+            else if (dayCount >= 20 && !dayCleared)
             {
                 AddReward(reward03_20dayClear);
             }
-
+            dayCleared = true;
+        }
+        else
+        {
+            dayCleared = false;
         }
     }
 

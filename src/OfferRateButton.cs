@@ -39,14 +39,14 @@ public class OfferRateButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        // No preview before the owner has priced the item; once a final price exists it is
-        // previewed too.
-        if (item.transaction.finalPrice == 0 && item.transaction.ownerPrice != 0)
+        // No preview before a deal or before the owner has priced the item; once a final price
+        // exists it is previewed too.
+        if (item && item.transaction.finalPrice == 0 && item.transaction.ownerPrice != 0)
         {
             myOffer.text = string.Format("{0:#,###}", (int)(item.transaction.ownerPrice * (1 + rate * 0.01)));
             myOffer.color = new Color(1f, 0.2f, 0.2f);
         }
-        else if(item.transaction.finalPrice != 0)
+        else if(item && item.transaction.finalPrice != 0)
         {
             myOffer.text = string.Format("{0:#,###}", (int)(item.transaction.ownerPrice * (1 + rate * 0.01)));
             finalPrice.text = string.Format("{0:#,###}", (int)(item.transaction.ownerPrice * (1 + rate * 0.01)));

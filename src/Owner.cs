@@ -95,9 +95,9 @@ public class Owner : CharacterAgent
             sensor.AddObservation(percent / 100);
 
             if (state.onBusiness && transaction.item != null) {
-                // Division binds before subtraction, so only appraisedPrice_min is scaled: a final
-                // price of 30000 and a minimum of 20000 observe as 30000 - 0 = 30000.
-                sensor.AddObservation(transaction.item.transaction.finalPrice - transaction.appraisedPrice_min / 100000);
+                // The margin of the final price over the lowest estimate, scaled by 100000: a final
+                // price of 30000 and a minimum of 20000 observe as 0.1.
+                sensor.AddObservation((transaction.item.transaction.finalPrice - transaction.appraisedPrice_min) / 100000f);
 
                 sensor.AddObservation(transaction.item.bargainTime / 5);
                 sensor.AddObservation(state.dealAccept);
@@ -239,7 +239,7 @@ public class Owner : CharacterAgent
                     EndEpisode();
                 }
             }
-            else if (dayCount >= 10 && dayEventManager.process == 3)
+            else if (dayCount >= 10 && !dayCleared)
             {
                 AddReward(reward02_10dayClear);
             }
@@ -252,10 +252,15 @@ public class Owner : CharacterAgent
                     EndEpisode();
                 }
             }
-            else if (dayCount >= 20 && dayEventManager.process == 3)
+            else if (dayCount >= 20 && !dayCleared)
             {
                 AddReward(reward03_20dayClear);
             }
+            dayCleared = true;
+        }
+        else
+        {
+            dayCleared = false;
         }
     }
 
@@ -833,9 +838,9 @@ public class Owner : CharacterAgent
 
         if(name == "Player(Owner)")
         {
-            // Integer percent below list price: Price 1000 sold at 800 gives 20. A Price of 0
-            // throws here.
-            int dealedPercent = (transaction.item.Price - transaction.item.transaction.finalPrice) * 100 / transaction.item.Price;
+            // Integer percent below list price: Price 1000 sold at 800 gives 20. A worthless item
+            // (Price 0 or below) counts as Price 1, so paying for it is the dearest deal.
+            int dealedPercent = (transaction.item.Price - transaction.item.transaction.finalPrice) * 100 / Mathf.Max(transaction.item.Price, 1);
             // infoNum[0] and [1] hold the day of the cheapest and the dearest deal, and both are 0
             // until the first deal sets them together.
             if (endingData.infoNum[0] == 0 && endingData.infoNum[1] == 0) // First Clear, 최초 창업 가게, 최초 고액 팔이

@@ -80,9 +80,10 @@ public class TutorialObjectControl : MonoBehaviour
                 if (result.gameObject == gameObjectToClick)
                 {
                     // timeScale is restored before Invoke, since Invoke runs on scaled time and
-                    // would never fire at zero.
+                    // would never fire at zero. A second click before Run is not heard.
                     Time.timeScale = 1;
-                    Invoke("Run", 0.3f);
+                    if (!IsInvoking("Run"))
+                        Invoke("Run", 0.3f);
                 }
             }
         }
@@ -118,7 +119,8 @@ public class TutorialObjectControl : MonoBehaviour
     public void ClickObject()
     {
         Time.timeScale = 1;
-        Invoke("Run", 0.3f);
+        if (!IsInvoking("Run"))
+            Invoke("Run", 0.3f);
     }
 
     /// <summary>

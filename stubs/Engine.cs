@@ -290,6 +290,11 @@ namespace UnityEngine
             invokes.Add((b, method, Time.time + time));
         }
 
+        internal static bool IsInvoking(MonoBehaviour b, string method)
+        {
+            return invokes.Exists(i => i.behaviour == (object)b && i.method == method);
+        }
+
         // ---------------------------------------------------------------- Destroy and Instantiate
 
         internal static void Destroy(Object obj)

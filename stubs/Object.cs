@@ -271,6 +271,11 @@ namespace UnityEngine
         {
             Engine.Invoke(this, methodName, time);
         }
+
+        public bool IsInvoking(string methodName)
+        {
+            return Engine.IsInvoking(this, methodName);
+        }
     }
 
     public class YieldInstruction { }

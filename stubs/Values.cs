@@ -126,6 +126,10 @@ namespace UnityEngine
 
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 
+        public static float Max(float a, float b) { return a > b ? a : b; }
+
+        public static int Max(int a, int b) { return a > b ? a : b; }
+
         public static float Lerp(float a, float b, float t)
         {
             if (t >= 1f)

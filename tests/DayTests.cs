@@ -53,8 +53,11 @@ public class DayTests : Play
         Assert.Equal(49200, Player.money);
         Assert.False(unlisted);
         Assert.Equal("기록 중...", Text("Save Alarm"));
+        System.DateTime saved = File.GetLastWriteTimeUtc(Path.Combine("Data", "PlayData.json"));
         Wait(3.1f);
         Assert.Equal("저장 완료", Text("Save Alarm"));
+        // Saved once.
+        Assert.Equal(saved, File.GetLastWriteTimeUtc(Path.Combine("Data", "PlayData.json")));
         foreach (string file in new[] { "DayData", "OwnerData", "GuestData", "ItemData" })
             Assert.True(File.Exists(Path.Combine("Data", file + ".json")));
         DataManager.EndingData play = JsonUtility.FromJson<DataManager.EndingData>(DataFile("PlayData"));

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Cinemachine;
+using Unity.MLAgents.Sensors;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,6 +17,14 @@ public class DealTests : Play
         Item item = Player.transaction.item;
         Appraise();
         Assert.Equal((Player.transaction.appraisedPrice_min + Player.transaction.appraisedPrice_max) / 2, item.transaction.ownerPrice);
+        // Both sides observe the price's margin over their lowest estimate, scaled.
+        foreach (CharacterAgent agent in new CharacterAgent[] { guest, Player })
+        {
+            VectorSensor seen = new VectorSensor();
+            agent.CollectObservations(seen);
+            int min = agent == guest ? guest.transaction.appraisedPrice_min : Player.transaction.appraisedPrice_min;
+            Assert.Equal((item.transaction.finalPrice - min) / 100000f, seen.observations[17], 5);
+        }
 
         Click("Action 10");
         Assert.Equal(guest.transaction.appraisedPrice_max, item.transaction.guestPrice);
@@ -46,10 +55,14 @@ public class DealTests : Play
         }
         Assert.Equal("1/3", Text("Item Num"));
 
-        // Accept during the guest's goodbye after a deal does nothing.
+        // A worthless item can be bought, and Accept during the guest's goodbye after a deal does
+        // nothing.
         OpenShopForGuest();
         Appraise();
+        Object.FindObjectOfType<ItemManager>().NaturalDamage = 0;
+        Player.transaction.item.Condition = 0;
         Item second = Buy();
+        Assert.Equal(0, second.Price);
         int money = Player.money;
         Click("Accept");
         Wait(1);
@@ -64,6 +77,11 @@ public class DealTests : Play
     public void BargainGaugePreviewsInTenPercentStepsAndOffersUpToTheSociabilityLevel()
     {
         NewGame();
+        // No deal yet: nothing to preview.
+        Hover("Rate 10");
+        Assert.Equal("", Text("Final Price"));
+        NoErrors();
+        Hover("Rate 0");
         OpenShopForGuest();
         Appraise();
         Item item = Player.transaction.item;

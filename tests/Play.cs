@@ -96,7 +96,6 @@ public abstract class Play : IDisposable
         Load("Title");
         Click("Start");
         WaitUntil(() => Engine.Scene == "MainScene" && Days != null && Days.process == 1);
-        // Opening is queued once a frame until it runs, so the later ones come just after.
         Wait(0.5f);
     }
 

@@ -50,15 +50,15 @@ public class RuleTests : Play
     {
         Load("Title");
         CharacterAgent.TransactionInfo deal = new CharacterAgent.TransactionInfo { item = NewItem(1000) };
-        for (int count = 0; count < 9; count++)
+        for (int count = 0; count < 10; count++)
         {
             deal.AppraiseItem(2);
             Assert.InRange(1000, deal.appraisedPrice_min, deal.appraisedPrice_max);
-            float rate = (10 - (count + 2)) / 10f;
+            float rate = System.Math.Max(0, (10 - (count + 2)) / 10f);
             Assert.InRange(deal.appraisedPrice_max - deal.appraisedPrice_min, 0, (int)(1000 * (1 + rate / 2) * 2 * rate) + 2);
         }
         Assert.Equal((1000, 1000), (deal.appraisedPrice_min, deal.appraisedPrice_max));
-        Assert.Equal(9, deal.appraisalCount);
+        Assert.Equal(10, deal.appraisalCount);
     }
 
     [Fact]
@@ -291,17 +291,23 @@ public class RuleTests : Play
     }
 
     [Fact]
-    public void EpisodesEndOnRichesBankruptcyLostReputationAndTheDayFiveCheck()
+    public void EpisodesEndOnRichesBankruptcyLostReputationAndTheDayFiveCheckAndClearsAreRewardedOnce()
     {
         NewGame();
         Owner rich = Find("Owner 0").GetComponent<Owner>(), shamed = Find("Owner 1").GetComponent<Owner>(), slow = Find("Owner 2").GetComponent<Owner>();
-        Guest broke = Find("Guest 0").GetComponent<Guest>();
+        Guest broke = Find("Guest 0").GetComponent<Guest>(), cleared = Find("Guest 2").GetComponent<Guest>();
         Click("Day Start Button");
         rich.money = 250000;
         shamed.status.reputation = -20;
         slow.dayCount = 5;
         slow.money = 30000;
         broke.money = -60000;
+        foreach (CharacterAgent agent in new CharacterAgent[] { Player, cleared })
+        {
+            agent.dayCount = 10;
+            agent.money = 150000;
+        }
+        float[] rewards = { Player.GetCumulativeReward(), cleared.GetCumulativeReward() };
         Days.dayTime = 1;
         WaitUntil(() => Days.process == 3);
         Wait(0.05f);
@@ -311,5 +317,10 @@ public class RuleTests : Play
         Assert.Equal(0, Player.CompletedEpisodes);
         Assert.Equal(2f, shamed.status.reputation);
         Assert.Equal(0, broke.money);
+
+        // Past day 10, the day's end rewards the clear once.
+        WaitUntil(() => Days.process == 1);
+        Assert.InRange(Player.GetCumulativeReward() - rewards[0], 0.05f, 0.15f);
+        Assert.InRange(cleared.GetCumulativeReward() - rewards[1], 0.05f, 0.15f);
     }
 }

@@ -16,8 +16,9 @@ public class TitleTests : Play
         Assert.Equal(new[] { "Guest 0", "Guest 1", "Guest 2", "Guest 3" }, GameObject.FindGameObjectsWithTag("Guest").Select(g => g.name));
         Assert.Equal(new[] { "Player(Owner)", "Owner 0", "Owner 1", "Owner 2" }, GameObject.FindGameObjectsWithTag("Owner").Select(g => g.name));
         Wait(0.5f);
+        // Two items a guest, made once.
         Item[] items = Object.FindObjectsOfType<Item>();
-        Assert.NotEmpty(items);
+        Assert.Equal(8, items.Length);
         Assert.All(items, i => Assert.Matches(@"^\d+_(cup|watch|radio|lamp)$", i.name));
         Assert.All(items, i => Assert.NotNull(i.Holder.GetComponent<Guest>()));
         Assert.Equal("Day 1", Text("Day Number"));

@@ -21,7 +21,14 @@ public class TutorialTests : Play
         WaitUntil(() => Engine.Scene == "TutorialScene");
         Wait(0.5f);
         Click("Day Start Button");
-        foreach (int n in new[] { 1, 2, 3, 4 })
+        Step(1);
+        // A second click before the step runs is not heard.
+        Click("Hint 1");
+        Wait(0.1f);
+        Click("Hint 1");
+        Wait(1);
+        Assert.Equal(2, Tutorial.process);
+        foreach (int n in new[] { 2, 3, 4 })
         {
             Step(n);
             Click("Hint " + n);
@@ -59,6 +66,10 @@ public class TutorialTests : Play
         }
         Step(18);
         Click("Inventory Item(Clone)");
+        Wait(0.1f);
+        Click("Inventory Item(Clone)");
+        Wait(1);
+        Assert.Equal(19, Tutorial.process);
         Step(19);
         Click("Hint 19");
         Step(21);
