@@ -90,7 +90,7 @@ public class Guest : CharacterAgent
         sensor.AddObservation((abilities.selling.level)/10);
         sensor.AddObservation((status.morality)/100f);
         sensor.AddObservation((status.reputation)/100f);
-        sensor.AddObservation((status.service)/100000f);
+        sensor.AddObservation((status.service)/100f);
         sensor.AddObservation(state.onBusiness);
         sensor.AddObservation(money);
         sensor.AddObservation(percent/100);
@@ -121,9 +121,9 @@ public class Guest : CharacterAgent
 
     public override void OnEpisodeBegin()
     {
-        // Item objects are only destroyed after more than one completed episode; the inventory is
-        // then emptied and rebuilt below.
-        if (CompletedEpisodes > 1)
+        // After a completed episode its item objects are destroyed; the inventory is then emptied
+        // and rebuilt below.
+        if (CompletedEpisodes > 0)
         {
             for (int i = 0; i < inventory.items.Length; i++)
             {

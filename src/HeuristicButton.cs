@@ -15,9 +15,9 @@ public class HeuristicButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
     void Start()
     {
         m_dayEventManager = FindObjectOfType<DayEventManager>();
-        // Every button replaces the shared array in Start, so entries set before the last Start
-        // runs are lost.
-        m_dayEventManager.playerAct = new float[4];
+        // The shared array is made once, so a button starting later keeps the choices recorded.
+        if (m_dayEventManager.playerAct == null)
+            m_dayEventManager.playerAct = new float[4];
         Click = FindObjectOfType<SoundManager>().Effect[0].GetComponent<AudioSource>();
         Hover = FindObjectOfType<SoundManager>().Effect[1].GetComponent<AudioSource>();
     }

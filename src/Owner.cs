@@ -84,7 +84,7 @@ public class Owner : CharacterAgent
 
             sensor.AddObservation(status.morality / 100f);
             sensor.AddObservation(status.reputation / 100f);
-            sensor.AddObservation(status.service / 100000f);
+            sensor.AddObservation(status.service / 100f);
 
             sensor.AddObservation(state.onBusiness);
             // Raw money is also observed unscaled, next to the scaled value above, so this input
@@ -134,7 +134,7 @@ public class Owner : CharacterAgent
     {
         // Earlier episodes leave scene objects and per-owner arrays behind, so they are rebuilt
         // and the held item objects are destroyed before state is reset below.
-        if (CompletedEpisodes > 1) {
+        if (CompletedEpisodes > 0) {
             // Sized from ownerNum and guestNum, while Start sizes the same arrays from the owner
             // and guest array lengths.
             ownerInfo = new Status[dayEventManager.ownerNum];

@@ -56,7 +56,7 @@ public class Player : MonoBehaviour
     {
 
 
-        moneyUI.text = string.Format("{0:#,###}", myPlayer.money);
+        moneyUI.text = string.Format("{0:#,##0}", myPlayer.money);
 
         // Panels are rebuilt only when the guest presence changes or after a reset, not every
         // frame.

@@ -33,10 +33,10 @@ public class UI_moneyGraph : MonoBehaviour
         GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, originalSize * offerPrice / 10000);
 
         min.GetComponent<RectTransform>().anchoredPosition = new Vector2(min.GetComponent<RectTransform>().anchoredPosition.x, GetLinePos(appraise_min));
-        max.GetComponent<RectTransform>().anchoredPosition = new Vector2(min.GetComponent<RectTransform>().anchoredPosition.x, GetLinePos(appraise_max));
+        max.GetComponent<RectTransform>().anchoredPosition = new Vector2(max.GetComponent<RectTransform>().anchoredPosition.x, GetLinePos(appraise_max));
 
-        minText.text = string.Format("{0:#,###}", appraise_min) + System.Environment.NewLine + "최소";
-        maxText.text = "최대" + System.Environment.NewLine + string.Format("{0:#,###}", appraise_max);
+        minText.text = string.Format("{0:#,##0}", appraise_min) + System.Environment.NewLine + "최소";
+        maxText.text = "최대" + System.Environment.NewLine + string.Format("{0:#,##0}", appraise_max);
 
         offerText.text = offerPrice.ToString();
     }
