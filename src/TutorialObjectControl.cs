@@ -79,11 +79,7 @@ public class TutorialObjectControl : MonoBehaviour
             {
                 if (result.gameObject == gameObjectToClick)
                 {
-                    // timeScale is restored before Invoke, since Invoke runs on scaled time and
-                    // would never fire at zero. A second click before Run is not heard.
-                    Time.timeScale = 1;
-                    if (!IsInvoking("Run"))
-                        Invoke("Run", 0.3f);
+                    ClickObject();
                 }
             }
         }
@@ -118,6 +114,8 @@ public class TutorialObjectControl : MonoBehaviour
 
     public void ClickObject()
     {
+        // timeScale is restored before Invoke, since Invoke runs on scaled time and would never
+        // fire at zero. A second click before Run is not heard.
         Time.timeScale = 1;
         if (!IsInvoking("Run"))
             Invoke("Run", 0.3f);
