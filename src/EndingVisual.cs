@@ -77,7 +77,7 @@ public class EndingVisual : MonoBehaviour
     	date_in.GetComponent<RectTransform>().anchoredPosition = new Vector2(num*width, -20);
     	date_in.GetComponent<Text>().text = (num+1).ToString() + "일";
         // The "#,###" format prints nothing for zero, so zero is written out on its own.
-        if(value == 0) vertex.GetComponentInChildren<Text>().text = 0.ToString();
+        if(value == 0) vertex.GetComponentInChildren<Text>().text = "0";
     	else vertex.GetComponentInChildren<Text>().text = string.Format("{0:#,###}",value);
     }
 }

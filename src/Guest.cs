@@ -127,7 +127,7 @@ public class Guest : CharacterAgent
         {
             for (int i = 0; i < inventory.items.Length; i++)
             {
-                if (inventory.items[i] != (Item)null)
+                if (inventory.items[i] != null)
                 {
                     Destroy(inventory.items[i].gameObject);
                 }
@@ -152,7 +152,7 @@ public class Guest : CharacterAgent
         status = new StatusGuest(2.0f);
         // This starts stockMax at level 3 and gives one ability a random level from 1 to 9, since
         // the upper bound of Range(int,int) is exclusive.
-        abilities = new Abilities(4 - 1, 4, 1, 1,
+        abilities = new Abilities(3, 4, 1, 1,
             1, 1, UnityEngine.Random.Range(1, 10), 1);
         // The inventory is sized by stockMax, so it must be created after abilities.
         inventory = new Inventory(abilities.stockMax.level);
@@ -456,7 +456,7 @@ public class Guest : CharacterAgent
     public IEnumerator EnterStore(int n)
     {
         // Only the first inventory slot is offered, so items must be sorted to the front.
-        if (inventory.itemCount > 0 && inventory.items[0] != (Item)null)
+        if (inventory.itemCount > 0 && inventory.items[0] != null)
         {
             owner = dayEventManager.owner[n].GetComponent<Owner>();
             owner.guest = this;

@@ -88,7 +88,7 @@ public class InventoryUI : MonoBehaviour
     }
 
     private GameObject Make(Item item){
-        GameObject item_new = Instantiate(InventoryPrefab, SlotHead.transform) as GameObject;
+        GameObject item_new = Instantiate(InventoryPrefab, SlotHead.transform);
         item_new.GetComponent<Image>().sprite = item.GetComponent<SpriteRenderer>().sprite;
         // Gives each slot a random pale tint that changes whenever the inventory is rebuilt.
         item_new.GetComponent<Image>().color = Color.HSVToRGB(Random.Range(0f, 1f), 0.2f, 1f);

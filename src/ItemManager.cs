@@ -36,7 +36,7 @@ public class ItemManager : MonoBehaviour
     }
 
     public Item Generate(){
-        GameObject item_temp = Instantiate(itemPrefab, GameObject.Find("Item on Inventory").transform) as GameObject;
+        GameObject item_temp = Instantiate(itemPrefab, GameObject.Find("Item on Inventory").transform);
 
         item_temp.GetComponent<SpriteRenderer>().sprite = itemSprite[Random.Range(0, itemSprite.Length)];
 

@@ -470,7 +470,7 @@ public class Owner : CharacterAgent
                         Dispose(itemPick, abilities.selling.level);
                         timer = true;
                         // Disposal takes half the usual time: level 1 gives 5.5 - 0.5 = 5 s.
-                        timerTime = 5.5f - (float)abilities.leadTime.level / 2f;
+                        timerTime = 5.5f - abilities.leadTime.level / 2f;
                         state.actAble = false;
                     }
                     else if (act[1] == 6 && guest != null && transaction.item != null)
@@ -824,7 +824,7 @@ public class Owner : CharacterAgent
         {
             ownerReward = -1;
         }
-        AddReward((float)Mathf.Tan(ownerReward * 1.5f));
+        AddReward(Mathf.Tan(ownerReward * 1.5f));
 
         if (guestReward > 1)
         {
@@ -834,7 +834,7 @@ public class Owner : CharacterAgent
         {
             guestReward = -1;
         }
-        guest.AddReward((float)Mathf.Tan(guestReward * 1.5f));
+        guest.AddReward(Mathf.Tan(guestReward * 1.5f));
 
         if(name == "Player(Owner)")
         {

@@ -48,7 +48,7 @@ public class Player : MonoBehaviour
 
         this.DayEventManager = FindObjectOfType<DayEventManager>();
 
-        isTutorial = FindObjectOfType<TutorialManager>() ? true : false;
+        isTutorial = FindObjectOfType<TutorialManager>();
     }
 
     // Update is called once per frame

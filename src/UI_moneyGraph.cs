@@ -47,6 +47,6 @@ public class UI_moneyGraph : MonoBehaviour
     /// </summary>
     float GetLinePos(int money)
     {
-        return (float)(money - 5000) * originalLine / (float)5000;
+        return (money - 5000) * originalLine / 5000;
     }
 }
