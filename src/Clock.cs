@@ -55,13 +55,13 @@ public class Clock : MonoBehaviour
             {
                 // Seconds left in the day. The ticking speeds up below 30 seconds and again below
                 // 10; the second check comes later so it overrides the first.
-                float sub = (m_dayEventManager.dayTime - m_dayEventManager.playTime);
-                if (sub < 30)
+                float remaining = (m_dayEventManager.dayTime - m_dayEventManager.playTime);
+                if (remaining < 30)
                 {
                     ticktok.volume = 0.8f;
                     ticktok.pitch = 2f;
                 }
-                if (sub < 10)
+                if (remaining < 10)
                 {
                     ticktok.volume = 1f;
                     ticktok.pitch = 3f;
@@ -73,8 +73,8 @@ public class Clock : MonoBehaviour
             minute.transform.RotateAround(point, Vector3.back, Time.deltaTime * 12f);
             // Both values are cut to whole numbers first. For example, 360 minus 12.7 gives 360 -
             // 12 = 348.
-            int num = (int)m_dayEventManager.dayTime - (int)m_dayEventManager.playTime;
-            timer.text = num + "sec";
+            int secondsLeft = (int)m_dayEventManager.dayTime - (int)m_dayEventManager.playTime;
+            timer.text = secondsLeft + "sec";
             // While the cursor isn't over the clock and no fade is playing, the dialogue box is
             // forced back to full opacity.
             if (GameObject.Find("Dialogue Box") && !GameObject.Find("Dialogue Box").GetComponent<Animation>().isPlaying && !mouseover)

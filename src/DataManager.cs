@@ -91,14 +91,14 @@ public class DataManager : MonoBehaviour
             {
                 if(day > 1)
                 {
-                    int[] sp = new int[day];
+                    int[] newProfit = new int[day];
                     int a;
                     for (a = 0; a < profit.Length; a++)
                     {
-                        sp[a] = profit[a];
+                        newProfit[a] = profit[a];
                     }
-                    sp[a] = value;
-                    profit = sp;
+                    newProfit[a] = value;
+                    profit = newProfit;
                 }
                 else
                 {

@@ -670,7 +670,7 @@ public class Owner : CharacterAgent
             // Each point of collectInfoNum reveals one random stat (morality, service or
             // reputation) of one random owner or guest.
             int kind = UnityEngine.Random.Range(0, 3);
-            int num;
+            int index;
             if (UnityEngine.Random.Range(0, 2) == 0) // Owner
             {
                 // An empty array is rebuilt here, since Range(0, 0) would give 0 and index past an
@@ -686,17 +686,17 @@ public class Owner : CharacterAgent
 
                 // The index into ownerInfo is also used into dayEventManager.owner, so the two
                 // must stay the same length and order.
-                num = UnityEngine.Random.Range(0, ownerInfo.Length); 
+                index = UnityEngine.Random.Range(0, ownerInfo.Length); 
                 switch (kind)
                 {
                     case 0:
-                        ownerInfo[num].morality = dayEventManager.owner[num].GetComponent<Owner>().status.morality;
+                        ownerInfo[index].morality = dayEventManager.owner[index].GetComponent<Owner>().status.morality;
                         break;
                     case 1:
-                        ownerInfo[num].service = dayEventManager.owner[num].GetComponent<Owner>().status.service;
+                        ownerInfo[index].service = dayEventManager.owner[index].GetComponent<Owner>().status.service;
                         break;
                     case 2:
-                        ownerInfo[num].reputation = dayEventManager.owner[num].GetComponent<Owner>().status.reputation;
+                        ownerInfo[index].reputation = dayEventManager.owner[index].GetComponent<Owner>().status.reputation;
                         break;
                 }
             }
@@ -711,17 +711,17 @@ public class Owner : CharacterAgent
                     }
                 }
 
-                num = UnityEngine.Random.Range(0, guestInfo.Length); 
+                index = UnityEngine.Random.Range(0, guestInfo.Length); 
                 switch (kind)
                 {
                     case 0:
-                        guestInfo[num].morality = dayEventManager.guest[num].GetComponent<Guest>().status.morality;
+                        guestInfo[index].morality = dayEventManager.guest[index].GetComponent<Guest>().status.morality;
                         break;
                     case 1:
-                        guestInfo[num].service = dayEventManager.guest[num].GetComponent<Guest>().status.service;
+                        guestInfo[index].service = dayEventManager.guest[index].GetComponent<Guest>().status.service;
                         break;
                     case 2:
-                        guestInfo[num].reputation = dayEventManager.guest[num].GetComponent<Guest>().status.reputation;
+                        guestInfo[index].reputation = dayEventManager.guest[index].GetComponent<Guest>().status.reputation;
                         break;
                 }
             }
