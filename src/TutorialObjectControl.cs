@@ -127,8 +127,7 @@ public class TutorialObjectControl : MonoBehaviour
     public IEnumerator ClickObject(float n)
     {
         yield return new WaitForSeconds(n);
-        Time.timeScale = 1;
-        Invoke("Run", 0.3f);
+        ClickObject();
     }
 
     public void BackToMenu()
